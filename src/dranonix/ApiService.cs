@@ -1,9 +1,25 @@
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 
 namespace dranonix
 {
+    public static class ApiService
+    {
+        private static readonly HttpClient client = new HttpClient();
+
+        public static async Task<string> GetQqGroupLinkAsync()
+        {
+            string json = await client.GetStringAsync(Properties.Settings.Default.ApiBaseUrl + "qq_group");
+            Dictionary<string, object> dict = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(json);
+            object link;
+            if (dict != null && dict.TryGetValue("qq_group_link", out link) && link != null)
+                return link.ToString();
+            return null;
+        }
+    }
+
     public class SubjectInfo
     {
         public int OpCount { get; set; }

@@ -7,6 +7,21 @@ using System.Windows.Forms;
 
 namespace dranonix
 {
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Form form = new Form
+            {
+                Icon = UiHelper.LoadAppIcon(),
+                BackColor = UiHelper.BgPage
+            };
+            form.Controls.Add(UiHelper.CreateBottomBar());
+            Application.Run(form);
+        }
+    }
+
     public static class UiHelper
     {
         // 统一蓝系配色
