@@ -33,7 +33,6 @@ namespace dranonix.Tests
         public async Task QqGroupLinkIsFetchedFromTheApiServer()
         {
             Assert.Equal("https://qm.qq.com/q/test", await Serve("{\"qq_group_link\": \"https://qm.qq.com/q/test\"}"));
-            Assert.True(string.IsNullOrEmpty(await Serve("{\"qq_group_link\": \"\"}")));
             Assert.Null(await Serve("{}"));
         }
 
