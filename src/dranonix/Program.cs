@@ -126,20 +126,20 @@ namespace dranonix
             btnQq.FlatAppearance.BorderSize = 0;
             btnQq.Location = new Point(bar.Width - 120, 7);
             btnQq.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            btnQq.Click += new EventHandler(BtnQq_Click);
+            btnQq.Click += BtnQq_Click;
 
-            Label lbl2 = new Label
+            Label lblHint = new Label
             {
                 Text = "若题库下载失败，请加QQ群下载题库安装包",
                 Font = new Font("Microsoft YaHei UI", 10.5f),
                 ForeColor = TextPrimary,
                 TextAlign = ContentAlignment.MiddleRight
             };
-            lbl2.Location = new Point(0, 0);
-            lbl2.Size = new Size(bar.Width - 130, bar.Height);
-            lbl2.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+            lblHint.Location = new Point(0, 0);
+            lblHint.Size = new Size(bar.Width - 130, bar.Height);
+            lblHint.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
-            bar.Controls.Add(lbl2);
+            bar.Controls.Add(lblHint);
             bar.Controls.Add(btnQq);
             return bar;
         }
